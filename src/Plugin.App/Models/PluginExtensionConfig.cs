@@ -1,0 +1,7 @@
+namespace Plugin.App.Models
+{
+    public class PluginExtensionConfig
+    {
+        public string IikoWebServer { get; set; }
+    }
+}
