@@ -23,16 +23,16 @@ namespace Plugin.App.Helpers
             StatusToWidgetButton.OnNext(deliveryOrderStatus);
         }
 
-        public static void ChangeOrderStatus(this Guid orderId, OrderListEventType eventType, DeliveryOrderStatus? status = DeliveryOrderStatus.New)
+        public static void ChangeOrderStatus(this Guid orderId, OrderListEventType orderEventType, DeliveryOrderStatus? orderStatus = DeliveryOrderStatus.New)
         {
             ChangeOrderStatusEvent.OnNext(new EntityOrderListEvent
             {
                 OrderStatusInfo = new EntityOrderStatus
                 {
                     OrderId = orderId,
-                    Status = status
+                    Status = orderStatus
                 },
-                EventType = eventType
+                EventType = orderEventType
             });
         }
 

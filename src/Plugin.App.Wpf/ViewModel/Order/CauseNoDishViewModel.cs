@@ -19,6 +19,8 @@ using Resto.Front.Api.Data.Orders;
 using Splat;
 namespace Plugin.App.Wpf.ViewModel.Order
 {
+    using Widget = Plugin.App.Wpf.Resources.Localization.Widget;
+
     public class CauseNoDishViewModel : BaseCardViewModel
     {
         [Reactive] public ReactiveCommand<Unit, Unit> CancelOrderCommand { get; set; }

@@ -248,7 +248,7 @@ namespace Plugin.App.Services
 				try
 				{
 					var toCancelOrder = PluginContext.Operations.GetDeliveryOrderById(orderId) ??
-					                    throw new ArgumentNullException(nameof(toCancelOrder),
+					                    throw new ArgumentNullException(nameof(orderId),
 						                    $"Failed to get order #{order.Number}");
 					var cancelCause = PluginContext.Operations.GetDeliveryCancelCauseById(cancelCauseId) ??
 					                  throw new ArgumentException("cause",

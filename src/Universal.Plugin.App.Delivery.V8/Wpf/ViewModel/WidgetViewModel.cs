@@ -220,7 +220,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 				{
 					var order = GetOrderFromList(viewEvent.Entity.Id);
 
-					if (order.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+					if (order.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 					OrderList.Replace(order, new OrderDto
 					{
@@ -246,7 +246,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 					var item = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
 							   throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-					if (item.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+					if (item.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 					OrderList.Replace(item, new OrderDto
 					{
@@ -272,7 +272,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 					var item = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
 							   throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-					if (item.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+					if (item.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 					OrderList.Replace(item, new OrderDto
 					{
@@ -317,7 +317,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 					var orderItem = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
 									throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-					if (orderItem.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+					if (orderItem.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 					OrderList.Replace(orderItem, new OrderDto
 					{
@@ -349,7 +349,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 					var item = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
 							   throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-					if (item.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+					if (item.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 					OrderList.Replace(item, new OrderDto
 					{
@@ -379,7 +379,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 					var item = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
 							   throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-					if (item.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+					if (item.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 					OrderList.Replace(item, new OrderDto
 					{
@@ -407,7 +407,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 				var order = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
 							throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-				if (order.State is OrderViewState.CauseList or OrderViewState.NoDishCause) return;
+				if (order.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
 				OrderList.Replace(order,
 								  new OrderDto

@@ -11,6 +11,8 @@ using Resto.Front.Api.Data.Organization;
 
 namespace Plugin.App.Wpf.View.Order
 {
+    using Widget = Plugin.App.Wpf.Resources.Localization.Widget;
+
     /// <summary>
     /// Логика взаимодействия для OrderView.xaml
     /// </summary>

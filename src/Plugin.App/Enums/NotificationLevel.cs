@@ -1,0 +1,11 @@
+namespace Plugin.App.Enums
+{
+    public enum NotificationLevel
+    {
+        Information,
+        Warning,
+        Error,
+        Debug,
+        License
+    }
+}

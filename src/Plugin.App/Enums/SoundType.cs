@@ -1,0 +1,10 @@
+namespace Plugin.App.Enums
+{
+    public enum SoundType
+    {
+        New,
+        Pending,
+        Overdue,
+        Ready
+    }
+}

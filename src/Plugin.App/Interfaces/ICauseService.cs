@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Plugin.App.Models;
+
+namespace Plugin.App.Interfaces
+{
+    public interface ICauseService
+    {
+        IEnumerable<DeliveryCancelCauseDto> GetCancelCauseList();
+    }
+}

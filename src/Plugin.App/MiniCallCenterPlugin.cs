@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Autofac;
+using LazyCache;
+using Plugin.App.Interfaces;
+using Plugin.App.Models;
+using Plugin.App.Services;
+using Plugin.App.Wpf.ViewModel;
+using Plugin.App.Wpf.ViewModel.Notification;
+using Plugin.App.Wpf.ViewModel.Widget;
+using Plugin.Sdk.Configs;
+using Plugin.Sdk.Models;
+using Plugin.Sdk.Services;
+using Plugin.Sdk.Wpf.Interfaces;
+using ReactiveUI;
+using ReactiveUI.Wpf;
+using Resto.Front.Api;
+using Resto.Front.Api.Data.Security;
+using Serilog;
+using Splat;
+using TerminalService.Sdk;
+using TerminalService.Sdk.Interfaces;
+
+namespace Plugin.App
+{
+    /// <summary>
+    /// Плагин, который создаёт iikoFront: конструктор запускает виджет доставки, Dispose останавливает
+    /// </summary>
+    public class MiniCallCenterPlugin : IFrontPlugin
+    {
+        private readonly IContainer _container;
+        private readonly IDisposable _settingsButton;
+
+        public MiniCallCenterPlugin()
+        {
+            var pluginFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? string.Empty;
+            Log.Logger = new LoggerConfiguration()
+                .WriteTo.File(Path.Combine(pluginFolder, "Logs", "mcc.log"))
+                .CreateLogger();
+
+            var builder = new ContainerBuilder();
+            builder.RegisterInstance(Log.Logger).As<ILogger>();
+            builder.RegisterInstance(PluginContext.Operations).As<IOperationService>();
+            builder.RegisterInstance(PluginContext.Notifications).As<Resto.Front.Api.INotificationService>();
+            builder.RegisterInstance(PluginContext.Integration).As<IPluginIntegrationService>();
+            builder.RegisterInstance(PluginContext.Operations.GetCredentials()).As<ICredentials>();
+            builder.RegisterInstance(new GeneralTerminalInfo(PluginContext.Integration.GetConfigsDirectoryPath()));
+            builder.RegisterInstance(new CachingService()).As<IAppCache>();
+            builder.RegisterType<InProcessTerminalService>().As<ITerminalService>().SingleInstance();
+            builder.RegisterType<OldPluginConfigurationService>().As<ConfigurationService<PluginConfiguration>>().SingleInstance();
+            builder.RegisterType<PluginConfigurationService>().As<RemoteConfigurationService<PluginConfiguration>>().SingleInstance();
+            builder.RegisterType<NotificationService>().As<INotificationService>().SingleInstance();
+            builder.RegisterType<OrderService>().As<IOrderService>().SingleInstance();
+            builder.RegisterType<CauseService>().As<ICauseService>().SingleInstance();
+            builder.RegisterType<ViewService>().As<IViewService>().SingleInstance();
+            builder.RegisterType<WidgetService>().As<IWidgetService>().SingleInstance();
+            builder.RegisterType<DialogService>().As<IDialogService>().SingleInstance();
+            builder.Register(context => new WidgetSettingsViewModel(context.Resolve<RemoteConfigurationService<PluginConfiguration>>()));
+            _container = builder.Build();
+
+            Locator.CurrentMutable.RegisterLazySingleton(() => new StatusPanelViewModel());
+            Locator.CurrentMutable.RegisterLazySingleton(() => new NotificationManagerViewModel(_container.Resolve<INotificationService>()));
+            Locator.CurrentMutable.RegisterConstant(PluginContext.Integration);
+            Locator.CurrentMutable.RegisterConstant(_container.Resolve<IDialogService>());
+
+            // Сначала то, что работает без WPF: заказы слушают ViewIsOrderChanged, уведомления, кнопка настроек
+            _container.Resolve<IOrderService>();
+            _container.Resolve<INotificationService>().Start();
+            _settingsButton = PluginContext.Operations.AddButtonToPluginsMenu("Настройки Mini Call Center",
+                viewManager => _container.Resolve<IViewService>().ShowConfiguration(viewManager));
+
+            // WPF: представления, поддержка WPF в ReactiveUI, тема, виджет
+            Locator.CurrentMutable.RegisterViewsForViewModels(Assembly.GetExecutingAssembly());
+            WpfPlatform.Register();
+            _ = new ResourceService();
+            _container.Resolve<IWidgetService>().Start();
+        }
+
+        public void Dispose()
+        {
+            _container.Resolve<IWidgetService>().Stop();
+            _container.Resolve<IOrderService>().Stop();
+            _container.Resolve<INotificationService>().Stop();
+            _settingsButton.Dispose();
+            _container.Dispose();
+            Log.CloseAndFlush();
+        }
+    }
+}
