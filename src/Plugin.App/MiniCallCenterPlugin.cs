@@ -38,7 +38,31 @@ namespace Plugin.App
             Log.Logger = new LoggerConfiguration()
                 .WriteTo.File(Path.Combine(pluginFolder, "Logs", "mcc.log"))
                 .CreateLogger();
+            _container = BuildContainer();
 
+            Locator.CurrentMutable.RegisterLazySingleton(() => new StatusPanelViewModel());
+            Locator.CurrentMutable.RegisterLazySingleton(() => new NotificationManagerViewModel(_container.Resolve<INotificationService>()));
+            Locator.CurrentMutable.RegisterConstant(PluginContext.Integration);
+            Locator.CurrentMutable.RegisterConstant(_container.Resolve<IDialogService>());
+
+            // Сначала то, что работает без WPF: заказы слушают ViewIsOrderChanged, уведомления, кнопка настроек
+            _container.Resolve<IOrderService>();
+            _container.Resolve<INotificationService>().Start();
+            _settingsButton = PluginContext.Operations.AddButtonToPluginsMenu("Настройки Mini Call Center",
+                viewManager => _container.Resolve<IViewService>().ShowConfiguration(viewManager));
+
+            // WPF: представления, поддержка WPF в ReactiveUI, тема, виджет
+            Locator.CurrentMutable.RegisterViewsForViewModels(Assembly.GetExecutingAssembly());
+            WpfPlatform.Register();
+            _ = new ResourceService();
+            _container.Resolve<IWidgetService>().Start();
+        }
+
+        /// <summary>
+        /// Контейнер сервисов плагина: сервисы iikoFront из PluginContext и по одному экземпляру каждого своего сервиса
+        /// </summary>
+        internal static IContainer BuildContainer()
+        {
             var builder = new ContainerBuilder();
             builder.RegisterInstance(Log.Logger).As<ILogger>();
             builder.RegisterInstance(PluginContext.Operations).As<IOperationService>();
@@ -57,24 +81,7 @@ namespace Plugin.App
             builder.RegisterType<WidgetService>().As<IWidgetService>().SingleInstance();
             builder.RegisterType<DialogService>().As<IDialogService>().SingleInstance();
             builder.Register(context => new WidgetSettingsViewModel(context.Resolve<RemoteConfigurationService<PluginConfiguration>>()));
-            _container = builder.Build();
-
-            Locator.CurrentMutable.RegisterLazySingleton(() => new StatusPanelViewModel());
-            Locator.CurrentMutable.RegisterLazySingleton(() => new NotificationManagerViewModel(_container.Resolve<INotificationService>()));
-            Locator.CurrentMutable.RegisterConstant(PluginContext.Integration);
-            Locator.CurrentMutable.RegisterConstant(_container.Resolve<IDialogService>());
-
-            // Сначала то, что работает без WPF: заказы слушают ViewIsOrderChanged, уведомления, кнопка настроек
-            _container.Resolve<IOrderService>();
-            _container.Resolve<INotificationService>().Start();
-            _settingsButton = PluginContext.Operations.AddButtonToPluginsMenu("Настройки Mini Call Center",
-                viewManager => _container.Resolve<IViewService>().ShowConfiguration(viewManager));
-
-            // WPF: представления, поддержка WPF в ReactiveUI, тема, виджет
-            Locator.CurrentMutable.RegisterViewsForViewModels(Assembly.GetExecutingAssembly());
-            WpfPlatform.Register();
-            _ = new ResourceService();
-            _container.Resolve<IWidgetService>().Start();
+            return builder.Build();
         }
 
         public void Dispose()
