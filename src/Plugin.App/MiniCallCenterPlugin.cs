@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using Autofac;
 using LazyCache;
+using LazyCache.Providers;
+using Microsoft.Extensions.Caching.Memory;
 using Plugin.App.Interfaces;
 using Plugin.App.Models;
 using Plugin.App.Services;
@@ -70,7 +72,7 @@ namespace Plugin.App
             builder.RegisterInstance(PluginContext.Integration).As<IPluginIntegrationService>();
             builder.RegisterInstance(PluginContext.Operations.GetCredentials()).As<ICredentials>();
             builder.RegisterInstance(new GeneralTerminalInfo(PluginContext.Integration.GetConfigsDirectoryPath()));
-            builder.RegisterInstance(new CachingService()).As<IAppCache>();
+            builder.RegisterInstance(new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())))).As<IAppCache>();
             builder.RegisterType<InProcessTerminalService>().As<ITerminalService>().SingleInstance();
             builder.RegisterType<OldPluginConfigurationService>().As<ConfigurationService<PluginConfiguration>>().SingleInstance();
             builder.RegisterType<PluginConfigurationService>().As<RemoteConfigurationService<PluginConfiguration>>().SingleInstance();

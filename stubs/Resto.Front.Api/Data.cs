@@ -274,7 +274,8 @@ namespace Resto.Front.Api.Data.Orders
 
         public List<IOrderRootItem> Items { get; } = new List<IOrderRootItem>();
 
-        public List<IPaymentItem> Payments { get; } = new List<IPaymentItem>();
+        /// <summary>Replaced, not changed, by the host: a list that the plug-in reads stays as it was.</summary>
+        public List<IPaymentItem> Payments { get; set; } = new List<IPaymentItem>();
 
         public decimal ResultSum => Items.Where(item => !item.Deleted).Sum(item => item.ResultSum);
 

@@ -119,8 +119,10 @@ namespace Resto.Front.Api
         public void DeleteExternalPaymentItem(IPaymentItem payment, IDeliveryOrder order, ICredentials credentials)
         {
             var hostOrder = Find(order);
-            if (hostOrder.Payments.RemoveAll(p => p.Id == payment.Id && p.IsProcessedExternally) == 0)
+            var remaining = hostOrder.Payments.Where(p => p.Id != payment.Id || !p.IsProcessedExternally).ToList();
+            if (remaining.Count == hostOrder.Payments.Count)
                 throw new ConstraintViolationException($"Payment {payment.Id} is not external");
+            hostOrder.Payments = remaining;
             Publish(hostOrder, EntityEventType.Update);
         }
 
