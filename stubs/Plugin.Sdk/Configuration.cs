@@ -28,13 +28,13 @@ namespace Plugin.Sdk.Configs
     {
         private readonly GeneralTerminalInfo _terminalInfo;
         private readonly IAppCache _appCache;
-        protected readonly ILogger Logger;
+        private readonly ILogger _logger;
 
         protected ConfigurationService(GeneralTerminalInfo generalTerminalInfo, IAppCache appCache, ILogger logger)
         {
             _terminalInfo = generalTerminalInfo;
             _appCache = appCache;
-            Logger = logger;
+            _logger = logger;
         }
 
         protected abstract T GetDefaultConfig();
@@ -48,7 +48,7 @@ namespace Plugin.Sdk.Configs
             if (File.Exists(ConfigFilePath))
                 return Read(ConfigFilePath);
 
-            Logger?.Information("No {File}: writing the default configuration", ConfigFileName);
+            _logger?.Information("No {File}: writing the default configuration", ConfigFileName);
             var config = GetDefaultConfig();
             Store(config);
             return config;
@@ -58,7 +58,7 @@ namespace Plugin.Sdk.Configs
         {
             Store(config);
             _appCache.Add(ConfigFileName, config);
-            Logger?.Information("Configuration {File} saved", ConfigFileName);
+            _logger?.Information("Configuration {File} saved", ConfigFileName);
         }
 
         private void Store(T config)

@@ -92,6 +92,8 @@ namespace Plugin.App.Tests
             RxPluginEventHelper.ViewIsOrderChanged.OnNext(false);
             _subscriptions.ForEach(s => s.Dispose());
             Container.Dispose();
+            if (Directory.Exists(Host.ConfigsDirectory))
+                Directory.Delete(Host.ConfigsDirectory, true);
         }
     }
 }
