@@ -29,9 +29,10 @@ public class ModuleWeaver : BaseModuleWeaver
         body.SimplifyMacros();
         var il = body.GetILProcessor();
         var isVoid = method.ReturnType.MetadataType == MetadataType.Void;
-        var result = new VariableDefinition(isVoid ? ModuleDefinition.TypeSystem.Object : method.ReturnType);
+        var result = isVoid ? null : new VariableDefinition(method.ReturnType);
         var exception = new VariableDefinition(exceptionType);
-        body.Variables.Add(result);
+        if (!isVoid)
+            body.Variables.Add(result);
         body.Variables.Add(exception);
         body.InitLocals = true;
 
