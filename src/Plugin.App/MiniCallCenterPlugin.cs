@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
 using Autofac;
 using LazyCache;
 using LazyCache.Providers;
@@ -33,6 +36,7 @@ namespace Plugin.App
     {
         private readonly IContainer _container;
         private readonly IDisposable _settingsButton;
+        private readonly Dispatcher _uiDispatcher;
 
         public MiniCallCenterPlugin()
         {
@@ -53,11 +57,32 @@ namespace Plugin.App
             _settingsButton = PluginContext.Operations.AddButtonToPluginsMenu("Настройки Mini Call Center",
                 viewManager => _container.Resolve<IViewService>().ShowConfiguration(viewManager));
 
-            // WPF: представления, поддержка WPF в ReactiveUI, тема, виджет
+            // WPF: представления, поддержка WPF в ReactiveUI, свой поток UI, тема, виджет
             Locator.CurrentMutable.RegisterViewsForViewModels(Assembly.GetExecutingAssembly());
             WpfPlatform.Register();
-            _ = new ResourceService();
+            _uiDispatcher = StartUiThread();
             _container.Resolve<IWidgetService>().Start();
+        }
+
+        /// <summary>
+        /// iikoFront запускает плагин в своём процессе без потока UI: плагин сам создаёт поток STA
+        /// с приложением WPF, которое закрывается только явно, ждёт, пока оно запустится, и загружает в него тему
+        /// </summary>
+        private static Dispatcher StartUiThread()
+        {
+            using var started = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                var application = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+                application.Startup += (_, _) => started.Set();
+                application.Run();
+            }) { IsBackground = true, Name = "Mini Call Center UI" };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            started.Wait();
+            var dispatcher = Application.Current.Dispatcher;
+            dispatcher.Invoke(() => new ResourceService());
+            return dispatcher;
         }
 
         /// <summary>
@@ -91,6 +116,7 @@ namespace Plugin.App
             _container.Resolve<IWidgetService>().Stop();
             _container.Resolve<IOrderService>().Stop();
             _container.Resolve<INotificationService>().Stop();
+            _uiDispatcher.InvokeShutdown();
             _settingsButton.Dispose();
             _container.Dispose();
             Log.CloseAndFlush();

@@ -69,7 +69,14 @@ namespace Plugin.Sdk.Wpf.Interfaces
 
         public DialogService(ILifetimeScope scope) => _scope = scope;
 
-        public bool? ShowDialog<TViewModel>(ProcessAttachingType attachingType, Rect screen, params Parameter[] parameters)
+        // Both build and show their window on the plug-in's UI thread, whichever thread calls them
+        public bool? ShowDialog<TViewModel>(ProcessAttachingType attachingType, Rect screen, params Parameter[] parameters) =>
+            Application.Current.Dispatcher.Invoke(() => ShowDialogOnUiThread<TViewModel>(attachingType, screen, parameters));
+
+        public string ShowKeyboard(string title, string text) =>
+            Application.Current.Dispatcher.Invoke(() => ShowKeyboardOnUiThread(title, text));
+
+        private bool? ShowDialogOnUiThread<TViewModel>(ProcessAttachingType attachingType, Rect screen, Parameter[] parameters)
         {
             var viewModel = _scope.Resolve<TViewModel>(parameters);
             var view = ViewLocator.Current.ResolveView(viewModel)
@@ -87,7 +94,7 @@ namespace Plugin.Sdk.Wpf.Interfaces
             }.ShowDialog();
         }
 
-        public string ShowKeyboard(string title, string text)
+        private static string ShowKeyboardOnUiThread(string title, string text)
         {
             var input = new TextBox { Text = text, MinWidth = 400, AcceptsReturn = true };
             var accept = new Button { Content = "OK", IsDefault = true };
