@@ -59,7 +59,7 @@ namespace Plugin.App.Tests
             Assert.Equal(new[] { false, true }, order.Items.Select(i => i.Deleted));
             Assert.Equal(PaymentStatus.NotProcessed, cash.Status);
             Assert.Equal(new[] { cash }, order.Payments);
-            Assert.Empty(list.Items);
+            Till.Eventually(() => list.Count == 0);
         }
 
         [Fact]
@@ -102,6 +102,7 @@ namespace Plugin.App.Tests
             using var till = NewTill(fresh, active);
             till.Host.CancelCauses.Add(inactive);
             var orders = till.StartOrders();
+            var list = orders.OrderListConnect().AsObservableCache();
 
             orders.CancelOrder(inactive.Id, fresh.Id, "");
             orders.CancelOrder(Refused.Id, active.Id, "");
@@ -109,6 +110,9 @@ namespace Plugin.App.Tests
             Till.Eventually(() => till.Views.Any(v => v.State == OrderViewState.Information && v.Entity == fresh));
             Thread.Sleep(300);
             Assert.Equal((OrderStatus.New, OrderStatus.Active), (fresh.Status, active.Status));
+            // not cancelled, so still listed
+            Assert.Equal(2, list.Count);
+            Assert.DoesNotContain(till.Statuses, s => s.EventType == OrderListEventType.Remove);
         }
     }
 }

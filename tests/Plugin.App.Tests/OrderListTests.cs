@@ -21,14 +21,18 @@ namespace Plugin.App.Tests
             var list = till.StartOrders().OrderListConnect().AsObservableCache();
             Assert.Equal(new[] { 1, 2 }, list.Items.Select(o => o.Number).OrderBy(n => n));
 
+            // inserted or leaving within half a second of each other, every one of them counts
             till.Host.InsertOrder(Till.Order(5));
-            Till.Eventually(() => list.Items.Any(o => o.Number == 5));
+            till.Host.InsertOrder(Till.Order(6));
+            Till.Eventually(() => list.Count == 4);
 
-            var first = till.Host.Orders[0];
-            first.Status = OrderStatus.Cancelled;
-            till.Host.UpdateOrder(first);
-            Till.Eventually(() => list.Items.All(o => o.Number != 1));
-            Assert.Equal(new[] { 2, 5 }, list.Items.Select(o => o.Number).OrderBy(n => n));
+            foreach (var leaving in till.Host.Orders.Take(2))
+            {
+                leaving.Status = OrderStatus.Cancelled;
+                till.Host.UpdateOrder(leaving);
+            }
+            Till.Eventually(() => list.Count == 2);
+            Assert.Equal(new[] { 5, 6 }, list.Items.Select(o => o.Number).OrderBy(n => n));
         }
     }
 }

@@ -47,7 +47,8 @@ public class NotificationService :
             .Subscribe(conf =>
             {
                 _configuration = conf;
-            });
+            })
+            .DisposeWith(_disposable);
         
         var soundFolder = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)??string.Empty,
             "App\\Wpf\\Resources\\Sound");
@@ -124,7 +125,8 @@ public class NotificationService :
                     _notificationList.Remove(e);
                     _logger?.Information("Notification {0} life cycle is die",e.Id);
                 }
-            });
+            })
+            .DisposeWith(_disposable);
         
         _logger?.Information("Notification service is started");
     }

@@ -19,7 +19,6 @@ namespace Plugin.App.Wpf.ViewModel.Order
     {
         [Reactive] public ReactiveCommand<Unit, Unit> CancelOrderCommand { get; set; }
         [Reactive] public string CauseComment { get; set; }
-        private readonly CompositeDisposable _disposable = new CompositeDisposable();
 
         public CauseCommentViewModel(IOrderService orderService, EntityPluginViewEvent<IDeliveryOrder> viewEvent) :
             base(orderService, viewEvent)
@@ -29,7 +28,7 @@ namespace Plugin.App.Wpf.ViewModel.Order
 
 
             CancelOrderCommand = ReactiveCommand.CreateFromObservable(CancelOrder)
-               .DisposeWith(_disposable);
+               .DisposeWith(Disposable);
         }
 
         public void InputComment()

@@ -53,6 +53,7 @@ namespace Plugin.App.Services
         private IDisposable? _subscrubeNewOrder;
         private IDisposable? _subscrubeDeleteOrder;
         private IDisposable? _subscrubeChangeOrder;
+        private IDisposable? _subscrubeOrderListLog;
 		public OrderService(ILogger logger,
             IAppCache cache,
             ICredentials credentials,
@@ -102,7 +103,8 @@ namespace Plugin.App.Services
                         
                     }
                 }
-            });
+            })
+            .DisposeWith(_disposable);
 		}
         public IObservable<IChangeSet<IDeliveryOrder, Guid>> OrderListConnect() => _orderList.Connect();
 		private void Restart()
@@ -137,7 +139,7 @@ namespace Plugin.App.Services
 				.DeliveryOrderChanged
 				.Where(eventArgs => eventArgs.EventType.Equals(EntityEventType.Insert) &&
 				                    _orderStatus.Contains(eventArgs.Entity.Status))
-				.Throttle(500.Milliseconds())
+				.Delay(500.Milliseconds())
 				.Subscribe(eventArgs =>
 				{
 					_orderList.AddOrUpdate(_operationService.GetDeliveryOrderById(eventArgs.Entity.Id));
@@ -147,8 +149,8 @@ namespace Plugin.App.Services
             _subscrubeDeleteOrder ??= _notificationService
 				.DeliveryOrderChanged
 				.Where(eventArgs => _orderStatus.Contains(eventArgs.Entity.Status) is false
-                || eventArgs.Entity.Items.Any(i => _itemStatus.Contains(i.Status) is false))
-				.Throttle(500.Milliseconds())
+                || eventArgs.Entity.Items.Any(i => _itemStatus.Contains(i.Status)) is false)
+				.Delay(500.Milliseconds())
 				.Subscribe(eventArgs =>
 				{
 					_orderList.RemoveKey(eventArgs.Entity.Id);
@@ -157,14 +159,13 @@ namespace Plugin.App.Services
             _subscrubeChangeOrder ??= _notificationService
                 .DeliveryOrderChanged
                 .WhereNotNull()
-                .Throttle(500.Milliseconds())
+                .Delay(500.Milliseconds())
                 .Subscribe(PrintChangeOrderToLog);
 
-            _orderList.Connect().ForEachChange(@event => 
+            _subscrubeOrderListLog = _orderList.Connect().ForEachChange(@event => 
                 _logger?.Information("Change order list:\r\n{@0}", 
                     (@event.Reason, @event.Current.Number, @event.Current.Id, @event.Current.Status)))
-                .Subscribe()
-				.DisposeWith(_disposable);
+                .Subscribe();
 
             ServiceIsStarted = true;
 			}
@@ -186,6 +187,10 @@ namespace Plugin.App.Services
             _subscrubeDeleteOrder = null;
             _subscrubeNewOrder?.Dispose();
             _subscrubeNewOrder = null;
+            _subscrubeChangeOrder?.Dispose();
+            _subscrubeChangeOrder = null;
+            _subscrubeOrderListLog?.Dispose();
+            _subscrubeOrderListLog = null;
             _orderList?.Clear();
             ServiceIsStarted = false;
         }
@@ -221,7 +226,9 @@ namespace Plugin.App.Services
 			}
 			catch (Exception ex)
 			{
-				_logger?.Information(ex, "Failed while sending order to kitchen : {ExMessage}", ex.Message);
+				_logger?.Error(ex, "Failed while sending order to kitchen : {ExMessage}", ex.Message);
+				_notificationPluginService.SendNotification("Failed",
+					$"Error confirming order: {order.Number}, see plugin logs", default, NotificationLevel.Warning);
 			}
 		}
 		public void CancelOrder(Guid cancelCauseId, Guid orderId, string comment)
@@ -251,10 +258,10 @@ namespace Plugin.App.Services
 					                    throw new ArgumentNullException(nameof(orderId),
 						                    $"Failed to get order #{order.Number}");
 					var cancelCause = PluginContext.Operations.GetDeliveryCancelCauseById(cancelCauseId) ??
-					                  throw new ArgumentException("cause",
-						                  $"Failed to get cancellation reason for order #{order.Number}");
+					                  throw new ArgumentException($"Failed to get cancellation reason for order #{order.Number}",
+						                  "cause");
                     
-					if ((string.IsNullOrEmpty(comment) && comment is null) is true)
+					if (string.IsNullOrEmpty(comment))
                         comment = "unknown cause comment";
 
 					//Удаление напечатанных блюд
@@ -292,6 +299,10 @@ namespace Plugin.App.Services
 
 					//Отмена заказа
 					_operationService.CancelNewDelivery(toCancelOrder, cancelCause, comment, _credentials);
+					_orderList.Remove(order);
+					RxPluginEventHelper.ChangeOrderStatus(order.Id,
+						orderEventType: OrderListEventType.Remove,
+						orderStatus: DeliveryOrderStatus.New);
                     _logger?.Information("order {OrderNumber} is cancel, cause: {Name}, detail: {CancelCauseComment}", order.Number, cancelCause.Name, comment);
 				}
 				catch (ConstraintViolationException e)
@@ -318,11 +329,6 @@ namespace Plugin.App.Services
 					_logger?.Error(ex, "Error canceling order: {ExMessage}", ex.Message);
 				}
             });
-			
-			_orderList.Remove(order);
-			RxPluginEventHelper.ChangeOrderStatus(order.Id,
-                orderEventType: OrderListEventType.Remove,
-                orderStatus: DeliveryOrderStatus.New);
 		}
 		public void AddStopList(List<OrderDishDto> positionToStopList)
         {

@@ -353,7 +353,7 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 
 					OrderList.Replace(item, new OrderDto
 					{
-						State = OrderViewState.NoDishCause,
+						State = OrderViewState.CauseComment,
 						Order = item.Order,
 						OrderId = item.OrderId,
 						OrderVM = new CauseCommentViewModel(_orderService, viewEvent)
@@ -404,19 +404,26 @@ namespace Plugin.App.Wpf.ViewModel.Widget
 		{
 			_dispatcher?.Invoke(() =>
 			{
-				var order = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
-							throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
+				try
+				{
+					var order = OrderList.FirstOrDefault(q => q.OrderId == viewEvent.Entity.Id) ??
+								throw new NullReferenceException($"Not found order {viewEvent.Entity.Number} from orders list");
 
-				if (order.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
+					if (order.State is OrderViewState.ConfirmCard or OrderViewState.CancelCard) return;
 
-				OrderList.Replace(order,
-								  new OrderDto
-								  {
-									  State = OrderViewState.Information,
-									  Order = order.Order,
-									  OrderId = order.OrderId,
-									  OrderVM = new DocumentationLinkViewModel(_orderService, viewEvent)
-								  });
+					OrderList.Replace(order,
+									  new OrderDto
+									  {
+										  State = OrderViewState.Information,
+										  Order = order.Order,
+										  OrderId = order.OrderId,
+										  OrderVM = new DocumentationLinkViewModel(_orderService, viewEvent)
+									  });
+				}
+				catch (Exception e)
+				{
+					_logger?.Error(e, e.Message);
+				}
 			});
 		}
 

@@ -22,7 +22,7 @@ namespace Plugin.App.Wpf.View.Order
             DependencyProperty.Register(nameof(DishList), typeof(ObservableCollection<OrderDishDto>), typeof(DishListController),
                 new PropertyMetadata(null, (o, args) =>
                 {
-                    if (o is DishListController dishListController)
+                    if (o is DishListController dishListController && args.NewValue != null)
                     {
                         dishListController.DishList = (ObservableCollection<OrderDishDto>)args.NewValue;
                         dishListController.MaxHeightList = GetHeight(dishListController.DishList, dishListController.HeightElement);
@@ -68,7 +68,7 @@ namespace Plugin.App.Wpf.View.Order
             DependencyProperty.Register(nameof(CountVisibilityElements), typeof(int), typeof(DishListController),
                 new PropertyMetadata(3, (o, args) =>
                 {
-                    if (o is DishListController dishListController)
+                    if (o is DishListController dishListController && dishListController.DishList != null)
                     {
                         dishListController.CountVisibilityElements = (int)args.NewValue;
                         dishListController.ActualHeightList = GetHeight(dishListController.DishList.Take(dishListController.CountVisibilityElements),

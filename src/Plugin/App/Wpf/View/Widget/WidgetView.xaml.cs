@@ -20,7 +20,8 @@ namespace Plugin.App.Wpf.View.Widget
                     .BindTo(this, x => x.DataContext)
                     .DisposeWith(d);
 
-                this.Bind(ViewModel, vm => vm.ViewHost, v => v.StatusPanel.ViewModel); 
+                this.Bind(ViewModel, vm => vm.ViewHost, v => v.StatusPanel.ViewModel)
+                    .DisposeWith(d);
                 
                 this.Bind(ViewModel, vm => vm.NotificationHost, v => v.NotificationPanel.ViewModel)
                     .DisposeWith(d);

@@ -44,8 +44,10 @@ namespace Plugin.App.Wpf.View.Order
                         v => v.CauseComment.Text)
                     .DisposeWith(d);
 
-                CauseComment.AddHandler(UIElement.MouseLeftButtonDownEvent,
-                    new MouseButtonEventHandler((s, e) => this.ViewModel.InputComment()), true);
+                var inputComment = new MouseButtonEventHandler((s, e) => this.ViewModel.InputComment());
+                CauseComment.AddHandler(UIElement.MouseLeftButtonDownEvent, inputComment, true);
+                Disposable.Create(() => CauseComment.RemoveHandler(UIElement.MouseLeftButtonDownEvent, inputComment))
+                    .DisposeWith(d);
             });
         }
 
