@@ -26,7 +26,7 @@ namespace Plugin.App.Wpf.View.Order
                 this.Bind(
                         ViewModel,
                         vm => vm.Height,
-                        v => v.CancelCard.Height)
+                        v => v.AcceptCard.Height)
                     .DisposeWith(d);
             });
         }
