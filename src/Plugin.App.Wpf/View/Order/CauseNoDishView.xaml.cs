@@ -19,10 +19,6 @@ namespace Plugin.App.Wpf.View.Order
             this.WhenActivated(
                 disposable =>
                 {
-                    this.WhenAnyValue(x => x.ViewModel)
-                        .BindTo(this, y => y.DataContext)
-                        .DisposeWith(disposable);
-
                     // Биндим состояния
                     this.WhenAnyValue(vm => vm.ViewModel)
                         .BindTo(this, v => v.DataContext)
